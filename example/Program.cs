@@ -1,5 +1,4 @@
 using System;
-using ProjectFinalApocalypse_Config;
 
 namespace ProjectFinalApocalypse_Config.Example
 {
