@@ -172,7 +172,6 @@ int WritePrivateProfileString(const char *section, const char *key, const char *
     if (text == NULL)
     {
         text = calloc(1, 1);
-        length = 0;
     }
     find(text, section, key, &place);
     eol = strchr(text, '\r') != NULL ? "\r\n" : "\n";
