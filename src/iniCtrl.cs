@@ -61,7 +61,7 @@ namespace ProjectFinalApocalypse_Config
         /// table throws IndexOutOfRangeException in load and initialize.
         /// </summary>
         private const int iSystemParamCnt = (int)INI_SYSTEM_KEY_NAME.INI_KEY_COUNT;
-        private const int iSKeymappingKeyParamCnt = (int)INI_KEY_MAP_KEY_NAME.INI_KEY_COUNT;
+        private const int iKeyMappingParamCnt = (int)INI_KEY_MAP_KEY_NAME.INI_KEY_COUNT;
             
         /// <summary>
 	    /// システム情報
@@ -91,7 +91,7 @@ namespace ProjectFinalApocalypse_Config
         /// <summary>
     	/// キーマッピング情報
 	    /// </summary>	
-        public int[] iKeyMapping = new int[iSKeymappingKeyParamCnt];
+        public int[] iKeyMapping = new int[iKeyMappingParamCnt];
 
         /// <summary>
     	/// キーマッピングデフォルト値
@@ -286,7 +286,7 @@ namespace ProjectFinalApocalypse_Config
                 iSystem[index] = System.Int32.Parse(buff.ToString()); 
             }
 
-            for (int index = 0; index < iSKeymappingKeyParamCnt; index++)
+            for (int index = 0; index < iKeyMappingParamCnt; index++)
             {
                 StringBuilder buff = new StringBuilder(16);
                 // Same default-as-text rule as the SYSTEM loop, using iKeyMappingDefault.
@@ -310,7 +310,7 @@ namespace ProjectFinalApocalypse_Config
                 // with no error raised.
                 WritePrivateProfileString(SCT_SYSTEM, system_key[index], iSystem[index].ToString(), this.filename);
             }
-            for (int index = 0; index < iSKeymappingKeyParamCnt; index++)
+            for (int index = 0; index < iKeyMappingParamCnt; index++)
             {
                 WritePrivateProfileString(SCT_KEY_MAP, key_mapping[index], iKeyMapping[index].ToString(), this.filename);
             }
@@ -327,7 +327,7 @@ namespace ProjectFinalApocalypse_Config
             {
                 iSystem[index] = this.iSystemDefault[index];
             }
-            for (int index = 0; index < iSKeymappingKeyParamCnt; index++)
+            for (int index = 0; index < iKeyMappingParamCnt; index++)
             {
                 iKeyMapping[index] = this.iKeyMappingDefault[index];
             }
